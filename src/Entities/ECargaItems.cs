@@ -1,0 +1,16 @@
+namespace SistemaDeFarmaciasAPI.Entities
+{
+    public class ECargaItems
+    {
+        public int Id { get; set; }
+        public string codigo_tfc { get; set; }
+        public string codigo_interno { get; set; }
+        public string nuevo_precio { get; set; }
+        public string stock_actual { get; set; }
+        public string codigo_barra { get; set; }
+        public string descripcion_interna { get; set; }
+        public int EcargaId { get; set; }
+
+        public ECarga ECarga { get; set; }
+    }
+}
