@@ -82,7 +82,7 @@ namespace SistemaDeFarmaciasAPI
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env, ILoggerFactory loggerFactory)
         {
             // The {Date} placeholder gives one log file per day.
-            loggerFactory.AddFile(Path.Combine(@"\Logs\sistema-de-farmacias-{Date}.log"));
+            loggerFactory.AddFile(Path.Combine(Path.DirectorySeparatorChar.ToString(), "Logs", "sistema-de-farmacias-{Date}.log"));
             if (env.IsDevelopment())
             {
                 app.UseDeveloperExceptionPage();

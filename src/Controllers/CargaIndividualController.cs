@@ -12,7 +12,6 @@ using SistemaDeFarmaciasAPI.Exceptions;
 using SistemaDeFarmaciasAPI.Models;
 using SistemaDeFarmaciasAPI.Entities;
 using System.Collections.Generic;
-using SistemaDeFarmaciasAPI.Models.Admin;
 using SistemaDeFarmaciasAPI.DTOs.CargaIndividualDTOs;
 
 namespace SistemaDeFarmaciasAPI.Controllers
@@ -60,8 +59,8 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 Person person = _context.Person.Where(p => p.userId == uid).FirstOrDefault();
                 var medicamento = await _context.EMedicamento.FindAsync(cargaIndividualMedicamento.cod_tfc);
                 var precio_farmacia = await _context.EPrecioFarmacia.FindAsync(cargaIndividualMedicamento.cod_tfc, cargaIndividualMedicamento.cod_farmacia);
-                var historial_precio = CargaIndividualService.NewHistorialPrecio(precio_farmacia, medicamento, person.Id);
                 var resp = CargaIndividualService.UpdatePrecioFarmacia(cargaIndividualMedicamento, precio_farmacia);
+                var historial_precio = CargaIndividualService.NewHistorialPrecio(precio_farmacia, medicamento, person.Id);
 
                 if (resp.success)
                 {

@@ -144,7 +144,8 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 }
             }
 
-            return CreatedAtAction("GetEPersonFarmacias", new { id = ePersonFarmacias.cod_farmacia }, ePersonFarmacias);
+            var userId = await _context.Person.Where(p => p.Id == ePersonFarmacias.personId).Select(p => p.userId).FirstOrDefaultAsync();
+            return CreatedAtAction("GetFarmacias", new { id = userId }, ePersonFarmacias);
         }
 
         [HttpDelete("{id}/farmacias/{codigoFarmacia}")]

@@ -37,7 +37,7 @@ namespace SistemaDeFarmaciasAPI.Services
         /// si hubo modificaciones o no y además un objeto con el detalle de 
         /// lo ocurrido.
         /// </summary>
-        public static (object, bool) UpdatePrecioFarmacia(CargaIndividualMedicamento cargaIndividualMedicamento, EPrecioFarmacia precioFarmacia)
+        public static (object msg, bool success) UpdatePrecioFarmacia(CargaIndividualMedicamento cargaIndividualMedicamento, EPrecioFarmacia precioFarmacia)
         {
             var isUpdated = false;
             // An empty field keeps the stored value. Any other non-numeric text makes
