@@ -64,7 +64,7 @@ namespace SistemaDeFarmaciasAPI
                 // Issuer and audience are not checked because BuildTokenAdmin issues tokens with
                 // both null. JWT_KEY must be the same key used to sign them. With ClockSkew at
                 // zero, a token is rejected the moment it expires, without the default grace
-                // period.
+                // period. Roles are read from the roleName claims that BuildTokenAdmin writes.
                 options.TokenValidationParameters = new TokenValidationParameters
                 {
                     ValidateIssuer = false,
@@ -72,7 +72,8 @@ namespace SistemaDeFarmaciasAPI
                     ValidateLifetime = true,
                     ValidateIssuerSigningKey = true,
                     IssuerSigningKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Configuration["JWT_KEY"])),
-                    ClockSkew = TimeSpan.Zero
+                    ClockSkew = TimeSpan.Zero,
+                    RoleClaimType = "roleName"
                 };
             });
 

@@ -12,6 +12,7 @@ using Microsoft.IdentityModel.Tokens;
 using SistemaDeFarmaciasAPI.Contexts;
 using SistemaDeFarmaciasAPI.DTOs;
 using SistemaDeFarmaciasAPI.Entities;
+using SistemaDeFarmaciasAPI.Util;
 
 namespace SistemaDeFarmaciasAPI.Controllers
 {
@@ -66,6 +67,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
 
         // PUT: api/actions
         [HttpPut]
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = Constants.ROLE_SUPER_ADMIN)]
         public async Task<ActionResult<object>> SaveAction(EAction action)
         {
             try
@@ -84,6 +86,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
 
         // DELETE: api/actions/2
         [HttpDelete("{id}")]
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = Constants.ROLE_SUPER_ADMIN)]
         public async Task<ActionResult<object>> DeleteAction(int id)
         {
             try
@@ -96,6 +99,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 _context.SaveChanges();
 
                 return temp;
+            }
+            catch (Microsoft.EntityFrameworkCore.DbUpdateConcurrencyException)
+            {
+                return NotFound();
             }
             catch (Exception ex)
             {

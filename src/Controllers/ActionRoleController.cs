@@ -11,6 +11,7 @@ using Microsoft.IdentityModel.Tokens;
 using SistemaDeFarmaciasAPI.Contexts;
 using SistemaDeFarmaciasAPI.DTOs;
 using SistemaDeFarmaciasAPI.Entities;
+using SistemaDeFarmaciasAPI.Util;
 
 namespace SistemaDeFarmaciasAPI.Controllers
 {
@@ -65,6 +66,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
 
         // PUT: api/actions-role
         [HttpPut]
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = Constants.ROLE_SUPER_ADMIN)]
         public async Task<ActionResult<object>> SaveAction(EActionRole action)
         {
             try
@@ -83,6 +85,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
 
         // DELETE: api/actions-role/2/1
         [HttpDelete("{id}/{idAction}")]
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = Constants.ROLE_SUPER_ADMIN)]
         public async Task<ActionResult<object>> DeleteAction(string id, int idAction)
         {
             try
@@ -96,6 +99,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 _context.SaveChanges();
 
                 return temp;
+            }
+            catch (Microsoft.EntityFrameworkCore.DbUpdateConcurrencyException)
+            {
+                return NotFound();
             }
             catch (Exception ex)
             {

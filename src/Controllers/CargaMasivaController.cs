@@ -69,6 +69,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
                     }
 
                     var cod_farmacias = importacionMasivaDTO.cod_farmacia.Split(",");
+                    if (cod_farmacias.Any(c => !_context.EFarmacia.Any(f => f.codigo == c)))
+                    {
+                        return NotFound(new { success = false, message = "Farmacia no encotrada" });
+                    }
                     foreach (var importacion_cod_farmacia in cod_farmacias)
                     {
                         int successItems = 0;
@@ -116,7 +120,6 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                     await pf;
                                     try
                                     {
-                                        int add = await _context.SaveChangesAsync();
                                         var hp = new EHistorialPrecio
                                         {
                                             personId = person.Id,
@@ -127,6 +130,8 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                             precio = Convert.ToDecimal(item.NuevoPrecio),
                                             fecha_actualizacion = now
                                         };
+                                        _context.EHistorialPrecio.Add(hp);
+                                        int add = await _context.SaveChangesAsync();
                                         ECargaItems ci = new ECargaItems
                                         {
                                             codigo_tfc = item.CodigoTFC,
@@ -138,10 +143,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                         };
                                         eCargaItems.Add(ci);
                                         successItems++;
-                                        _context.EHistorialPrecio.Add(hp);
                                     }
                                     catch (Exception e)
                                     {
+                                        _context.ChangeTracker.Clear();
                                         ImportacionFinalizacionDTO ifdto = new ImportacionFinalizacionDTO
                                         {
                                             success = false,
@@ -198,7 +203,6 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                 _context.Entry(precio_farmacia).State = EntityState.Modified;
                                 try
                                 {
-                                    int add = await _context.SaveChangesAsync();
                                     var hp = new EHistorialPrecio
                                     {
                                         personId = person.Id,
@@ -209,6 +213,8 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                         precio = Convert.ToDecimal(item.NuevoPrecio),
                                         fecha_actualizacion = now
                                     };
+                                    _context.EHistorialPrecio.Add(hp);
+                                    int add = await _context.SaveChangesAsync();
                                     ECargaItems ci = new ECargaItems
                                     {
                                         codigo_tfc = item.CodigoTFC,
@@ -220,10 +226,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                     };
                                     eCargaItems.Add(ci);
                                     successItems++;
-                                    _context.EHistorialPrecio.Add(hp);
                                 }
                                 catch (Exception e)
                                 {
+                                    _context.ChangeTracker.Clear();
                                     ImportacionFinalizacionDTO ifdto = new ImportacionFinalizacionDTO
                                     {
                                         success = false,

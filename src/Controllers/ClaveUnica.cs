@@ -82,6 +82,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
                     return Unauthorized(new {success = false, message = "Usuario eliminado"});
                 }
                 var user = await _userManager.FindByIdAsync(person.userId);
+                if (user == null)
+                {
+                    return NotFound(new {success = false, message = "Usuario no encontrado en nuestros sistemas"});
+                }
                 if (user.LockoutEnd != null)
                 {
                     return Unauthorized(new {success = false, message = "Usuario deshabilitado"});
@@ -105,11 +109,8 @@ namespace SistemaDeFarmaciasAPI.Controllers
             {
                 String apiClaveUnica = _configuration["apiClaveUnica"] + "/api/v1/accounts/app/logout";
 
-                HttpClient client = new HttpClient();
-                HttpResponseMessage response = await client.GetAsync(apiClaveUnica);
-
-                var logout_status = (int)response.StatusCode;
-                return Ok(string.Format("{{ status: {0} }}", logout_status));
+                // The session lives in the user's browser, so the browser goes to the logout page.
+                return Redirect(apiClaveUnica);
 
             }
             catch (Exception e)

@@ -10,6 +10,7 @@ using SistemaDeFarmaciasAPI.Contexts;
 using SistemaDeFarmaciasAPI.Entities;
 using SistemaDeFarmaciasAPI.ExtraModels;
 using SistemaDeFarmaciasAPI.Services;
+using SistemaDeFarmaciasAPI.Util;
 
 namespace SistemaDeFarmaciasAPI.Controllers
 {
@@ -28,6 +29,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
         [HttpGet("{id}/farmacias")]
         public async Task<ActionResult<List<EFarmacia>>> GetFarmacias(string id)
         {
+            if (!PuedeGestionar(id))
+            {
+                return BadRequest("No posee los permisos necesarios.");
+            }
             try
             {
                 var person = await _context.Person.Where(s => s.userId == id).FirstOrDefaultAsync();
@@ -97,6 +102,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
         [HttpPost("{id}/farmacias")]
         public async Task<ActionResult<EPersonFarmacias>> PostEPersonFarmacias(string id, EPersonFarmacias ePersonFarmacias)
         {
+            if (!PuedeGestionar(id))
+            {
+                return BadRequest("No posee los permisos necesarios.");
+            }
             var person = await _context.Person.Where(s => s.userId == id).FirstOrDefaultAsync();
             if (person == null)
             {
@@ -110,7 +119,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
             }
             catch (DbUpdateException)
             {
-                if (EPersonFarmaciasExists(ePersonFarmacias.cod_farmacia))
+                if (EPersonFarmaciasExists(ePersonFarmacias.cod_farmacia, ePersonFarmacias.personId))
                 {
                     return Conflict(new { success = false, message = "La farmacia ya se encuentra asociada al usuario" });
 
@@ -127,6 +136,11 @@ namespace SistemaDeFarmaciasAPI.Controllers
         [HttpPost("farmacias")]
         public async Task<ActionResult<EPersonFarmacias>> PostEPersonFarmacias(EPersonFarmacias ePersonFarmacias)
         {
+            var userId = await _context.Person.Where(p => p.Id == ePersonFarmacias.personId).Select(p => p.userId).FirstOrDefaultAsync();
+            if (!PuedeGestionar(userId))
+            {
+                return BadRequest("No posee los permisos necesarios.");
+            }
             _context.EPersonFarmacias.Add(ePersonFarmacias);
             try
             {
@@ -134,7 +148,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
             }
             catch (DbUpdateException)
             {
-                if (EPersonFarmaciasExists(ePersonFarmacias.cod_farmacia))
+                if (EPersonFarmaciasExists(ePersonFarmacias.cod_farmacia, ePersonFarmacias.personId))
                 {
                     return Conflict();
                 }
@@ -144,13 +158,16 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 }
             }
 
-            var userId = await _context.Person.Where(p => p.Id == ePersonFarmacias.personId).Select(p => p.userId).FirstOrDefaultAsync();
             return CreatedAtAction("GetFarmacias", new { id = userId }, ePersonFarmacias);
         }
 
         [HttpDelete("{id}/farmacias/{codigoFarmacia}")]
         public async Task<IActionResult> DeleteEPersonFarmacias(string id, string codigoFarmacia)
         {
+            if (!PuedeGestionar(id))
+            {
+                return BadRequest("No posee los permisos necesarios.");
+            }
             var person = await _context.Person.Where(s => s.userId == id).FirstOrDefaultAsync();
             if (person == null)
             {
@@ -162,14 +179,27 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 personId = person.Id
             };
             _context.EPersonFarmacias.Remove(ePersonFarmacias);
-            await _context.SaveChangesAsync();
+            try
+            {
+                await _context.SaveChangesAsync();
+            }
+            catch (DbUpdateConcurrencyException)
+            {
+                return NotFound(new { success = false, message = "La farmacia no se encuentra asociada al usuario" });
+            }
 
             return NoContent();
         }
 
-        private bool EPersonFarmaciasExists(string id)
+        private bool EPersonFarmaciasExists(string id, int personId)
         {
-            return _context.EPersonFarmacias.Any(e => e.cod_farmacia == id);
+            return _context.EPersonFarmacias.Any(e => e.cod_farmacia == id && e.personId == personId);
+        }
+
+        // Los vínculos de otro usuario solo los ve y cambia un SuperAdmin.
+        private bool PuedeGestionar(string userId)
+        {
+            return userId == AuthenticationServices.GetUID(HttpContext.User.Identity as System.Security.Claims.ClaimsIdentity) || User.IsInRole(Constants.ROLE_SUPER_ADMIN);
         }
     }
 }

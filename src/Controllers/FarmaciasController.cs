@@ -8,6 +8,7 @@ using SistemaDeFarmaciasAPI.Services;
 using SistemaDeFarmaciasAPI.Util;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Microsoft.Extensions.Logging;
 
@@ -85,7 +86,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
 
                 List<Farmacia> farmacias = JsonConvert.DeserializeObject<List<Farmacia>>(response);
 
-                var listadoCercanas = farmacias.FindAll(x => Calculations.DistanceCalculation(geolocalizacion.lat, geolocalizacion.lon, x.local_lat, x.local_lng) <= Convert.ToDouble(geolocalizacion.radius.Replace(".", ",")));
+                var listadoCercanas = farmacias.FindAll(x => Calculations.DistanceCalculation(geolocalizacion.lat, geolocalizacion.lon, x.local_lat, x.local_lng) <= Convert.ToDouble(geolocalizacion.radius.Replace(",", "."), CultureInfo.InvariantCulture));
 
                 return Ok(listadoCercanas);
             }
@@ -107,7 +108,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
 
                 // Same distance filter as "cercanas", applied to the on-duty list from
                 // URL_FARMACIAS_TURNO.
-                var listadoCercanas = farmacias.FindAll(x => Calculations.DistanceCalculation(geolocalizacion.lat, geolocalizacion.lon, x.local_lat, x.local_lng) <= Convert.ToDouble(geolocalizacion.radius.Replace(".", ",")));
+                var listadoCercanas = farmacias.FindAll(x => Calculations.DistanceCalculation(geolocalizacion.lat, geolocalizacion.lon, x.local_lat, x.local_lng) <= Convert.ToDouble(geolocalizacion.radius.Replace(",", "."), CultureInfo.InvariantCulture));
 
                 return Ok(listadoCercanas);
             }
@@ -129,7 +130,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
 
                 // Same distance filter as "cercanas", applied to the municipal list from
                 // URL_FARMACIAS_MUNICIPALES.
-                var listadoCercanas = farmacias.FindAll(x => Calculations.DistanceCalculation(geolocalizacion.lat, geolocalizacion.lon, x.local_lat, x.local_lng) <= Convert.ToDouble(geolocalizacion.radius.Replace(".", ",")));
+                var listadoCercanas = farmacias.FindAll(x => Calculations.DistanceCalculation(geolocalizacion.lat, geolocalizacion.lon, x.local_lat, x.local_lng) <= Convert.ToDouble(geolocalizacion.radius.Replace(",", "."), CultureInfo.InvariantCulture));
 
                 return Ok(listadoCercanas);
             }

@@ -216,6 +216,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
         [Authorize(AuthenticationSchemes = "Bearer")]
         public async Task<ActionResult> DetalleCarga(int id)
         {
+            if (!PuedeVerCarga(id))
+            {
+                return BadRequest("No posee los permisos necesarios.");
+            }
             var carga = (from c in _context.Ecarga join p in _context.Person on c.personId equals p.Id select new { c.Id, c.nombre_archivo, c.fecha_carga_inicio, c.fecha_carga_fin, c.total_registros, c.total_registros_correctos, c.total_registros_erroneos, c.estado_carga, c.observaciones_carga, c.cod_farmacia, c.rut_farmacia_carga, c.tipo_accion, c.fecha_creacion, c.personId, nombre = p.name, apellido = p.lastName, p.userId }).FirstOrDefault(p => p.Id == id);
             return Ok(carga);
         }
@@ -224,13 +228,22 @@ namespace SistemaDeFarmaciasAPI.Controllers
         [Authorize(AuthenticationSchemes = "Bearer")]
         public async Task<ActionResult<List<ECargaItemFallido>>> RegistrosError(int id)
         {
+            if (!PuedeVerCarga(id))
+            {
+                return BadRequest("No posee los permisos necesarios.");
+            }
             var carga = _context.ECargaItemFallido.Where(r => r.EcargaId == id);
             return carga.ToList();
         }
 
         [HttpGet("{id}/errores/download")]
-        public FileStreamResult DownloadErros(int id)
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public ActionResult DownloadErros(int id)
         {
+            if (!PuedeVerCarga(id))
+            {
+                return BadRequest("No posee los permisos necesarios.");
+            }
             List<ECargaItemFallido> cargaItemsFallidos = new List<ECargaItemFallido>();
             List<CargaItemFallidoDTO> itemsDTOs = new List<CargaItemFallidoDTO>();
             var carga = _context.ECargaItemFallido.Where(r => r.EcargaId == id);
@@ -260,8 +273,13 @@ namespace SistemaDeFarmaciasAPI.Controllers
         }
 
         [HttpGet("{id}/download")]
-        public FileStreamResult DownloadFile(int id)
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public ActionResult DownloadFile(int id)
         {
+            if (!PuedeVerCarga(id))
+            {
+                return BadRequest("No posee los permisos necesarios.");
+            }
             List<ECargaItems> cargaItems = new List<ECargaItems>();
             List<CargaItemsDTO> itemsDTOs = new List<CargaItemsDTO>();
             var carga = _context.ECargaItems.Where(ci => ci.EcargaId == id);
@@ -286,6 +304,14 @@ namespace SistemaDeFarmaciasAPI.Controllers
             {
                 FileDownloadName = "CargaMasiva-" + id + ".csv"
             };
+        }
+
+        // Como en el listado: SuperAdmin ve todas las cargas y LocalAdmin solo las suyas.
+        private bool PuedeVerCarga(int id)
+        {
+            string rol = AuthenticationServices.GetRole(HttpContext.User.Identity as ClaimsIdentity);
+            var uid = AuthenticationServices.GetUID(HttpContext.User.Identity as ClaimsIdentity);
+            return rol == "SuperAdmin" || (rol == "LocalAdmin" && (from c in _context.Ecarga join p in _context.Person on c.personId equals p.Id where c.Id == id select p.userId).FirstOrDefault() == uid);
         }
     }
 }

@@ -168,6 +168,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
                         }
                         catch (Exception)
                         {
+                            _context.Entry(ePrecioFarmacia).State = EntityState.Detached;
                             continue;
                         }
                     }

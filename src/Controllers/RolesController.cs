@@ -38,6 +38,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
         public async Task<ActionResult<object>> GetProfileAction(string name)
         {
             var role = await _roleManager.FindByNameAsync(name);
+            if (role == null)
+            {
+                return NotFound();
+            }
             return _context.EActionRole.Where(c => c.IdRole == role.Id).ToList();
         }
 
@@ -48,6 +52,10 @@ namespace SistemaDeFarmaciasAPI.Controllers
         {
             var r = Services.AuthenticationServices.GetRole(HttpContext.User.Identity as System.Security.Claims.ClaimsIdentity);
             var role = await _roleManager.FindByNameAsync(r);
+            if (role == null)
+            {
+                return NotFound();
+            }
             return _context.EActionRole.Where(c => c.IdRole == role.Id).ToList();
         }
     }

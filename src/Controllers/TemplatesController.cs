@@ -26,7 +26,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
         public FileStreamResult Download()
         {
             string path = System.IO.Path.Combine(this.Environment.ContentRootPath, "Plantillas/") + "FormatoImportacionMasiva.csv";
-            var stream = new FileStream(path, FileMode.Open);
+            var stream = new FileStream(path, FileMode.Open, FileAccess.Read);
             return File(stream, "text/csv");
         }
 

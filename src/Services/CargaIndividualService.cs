@@ -43,7 +43,7 @@ namespace SistemaDeFarmaciasAPI.Services
             // An empty field keeps the stored value. Any other non-numeric text makes
             // Convert.ToInt32 throw a FormatException.
             var precio = cargaIndividualMedicamento.precio == ""
-                            ? Convert.ToInt32(precioFarmacia.precio)
+                            ? precioFarmacia.precio
                             : Convert.ToInt32(cargaIndividualMedicamento.precio);
             var stock = cargaIndividualMedicamento.stock == ""
                             ? Convert.ToInt32(precioFarmacia.stock)

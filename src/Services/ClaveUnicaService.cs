@@ -23,9 +23,9 @@ namespace SistemaDeFarmaciasAPI.Services
                 var url = host + "/openid/token";
 
                 var param = HttpUtility.ParseQueryString(string.Empty);
-                param.Add("client_id", Uri.EscapeDataString(clientId));
-                param.Add("client_secret", Uri.EscapeDataString(clientSecret));
-                param.Add("redirect_uri", Uri.EscapeDataString(redirectUri));
+                param.Add("client_id", clientId);
+                param.Add("client_secret", clientSecret);
+                param.Add("redirect_uri", redirectUri);
                 param.Add("grant_type", "authorization_code");
                 param.Add("code", code);
                 param.Add("state", state);
@@ -59,7 +59,7 @@ namespace SistemaDeFarmaciasAPI.Services
                         }
                         catch (WebException ex)
                         {
-                            var resp = ex.Response;
+                            using var resp = ex.Response;
                             json = resp == null ? ex.ToString() : new System.IO.StreamReader(resp.GetResponseStream()).ReadToEnd();
                             _logger.LogError(json);
 
@@ -113,7 +113,7 @@ namespace SistemaDeFarmaciasAPI.Services
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
 
                 // GetAsync does not throw on error statuses, so a failed logout returns the status
                 // name, for example "NotFound".
@@ -121,7 +121,7 @@ namespace SistemaDeFarmaciasAPI.Services
 
                 return response.StatusCode.ToString();
             }
-            catch (WebException ex)
+            catch (HttpRequestException ex)
             {
                 return ex.Message;
             }

@@ -17,11 +17,10 @@ namespace SistemaDeFarmaciasAPI.Services
 
                 return result;
             }
-            catch (WebException ex)
+            catch (WebException)
             {
-                // The exception message is returned in place of the response body, with nothing to
-                // tell the two apart.
-                return ex.Message;
+                // Rethrown, so that callers report the failure and don't read its message as the feed.
+                throw;
             }
 
 

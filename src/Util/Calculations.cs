@@ -34,7 +34,7 @@ namespace SistemaDeFarmaciasAPI.Util
 
                 // Intermediate result c (great circle distance in Radians).
                 double c = Math.Sin(dLat1InRad) * Math.Sin(dLat2InRad) + Math.Cos(dLat1InRad) * Math.Cos(dLat2InRad) * Math.Cos(dLongitudeInRad);
-                c = Math.Acos(c);
+                c = Math.Acos(Math.Min(c, 1));
 
                 // Radians to degrees. Each degree of arc is then 60 nautical miles, times 1.1515
                 // for statute miles, times 1.609344 for km. One degree ≈ 69.09 mi ≈ 111.19 km.

@@ -38,9 +38,9 @@ namespace StandInServices
             app.MapGet("/regiones/{idRegion}/comunas", (string idRegion) => Json(comunas.Where(c => (string)c["region"] == idRegion)));
             app.MapGet("/maps/api/geocode/json", (string latlng, string key) => Geocode(farmacias, latlng, key));
 
-            // ClaveÚnica: the sign-in form issues a code for the RUN typed in, the code buys a token, the token
-            // gives that RUN.
-            var codes = new ConcurrentDictionary<string, string>();
+            // ClaveÚnica: the sign-in form issues a code for the RUN typed in, the code buys a token when the
+            // token request names the same redirect_uri, the token gives that RUN.
+            var codes = new ConcurrentDictionary<string, (string Run, string RedirectUri)>();
             var tokens = new ConcurrentDictionary<string, string>();
             app.MapGet("/openid/authorize/", (string redirect_uri, string state) => Results.Content(
                 "<html><body><form method=\"post\"><label>RUN <input name=\"run\" placeholder=\"12345678-9\"></label>" +
@@ -51,15 +51,15 @@ namespace StandInServices
             {
                 var form = request.Form;
                 var code = Guid.NewGuid().ToString("N");
-                codes[code] = form["run"];
+                codes[code] = (form["run"], form["redirect_uri"]);
                 return Results.Redirect($"{form["redirect_uri"]}?code={code}&state={Uri.EscapeDataString(form["state"])}");
             });
             app.MapPost("/openid/token", (HttpRequest request) =>
             {
-                if (!codes.TryRemove(request.Form["code"].ToString(), out var run))
+                if (!codes.TryRemove(request.Form["code"].ToString(), out var grant) || grant.RedirectUri != request.Form["redirect_uri"])
                     return Results.Json(new JsonObject { ["error"] = "invalid_grant" }, statusCode: 400);
                 var token = Guid.NewGuid().ToString("N");
-                tokens[token] = run;
+                tokens[token] = grant.Run;
                 return Json(new JsonObject { ["access_token"] = token, ["token_type"] = "bearer" });
             });
             app.MapPost("/openid/userinfo", (HttpRequest request) =>

@@ -33,7 +33,12 @@ namespace SistemaDeFarmaciasAPI.Tests
         [Fact]
         public async Task ActionsAndActionRolesAreCreatedListedAndDeleted()
         {
-            var client = _api.Client();
+            var (_, super) = await _api.CreateUser("SuperAdmin", "101010101");
+            var (_, local) = await _api.CreateUser("LocalAdmin", "101010102");
+            var client = _api.Client(super);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _api.Client().PutAsJsonAsync("/api/actions", new { name = "Anónima" })).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, (await _api.Client(local).PutAsJsonAsync("/api/actions-role", new { idAction = 1, idRole = "rol-1" })).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, (await _api.Client(local).DeleteAsync("/api/actions/1")).StatusCode);
             var action = await Json(await client.PutAsJsonAsync("/api/actions", new { name = "Cargar precios", order = 1, group = "Precios" }));
             var id = action.GetProperty("id").GetInt32();
             Assert.Equal("Cargar precios", (await Json(await client.GetAsync($"/api/actions/{id}"))).GetProperty("name").GetString());
@@ -85,7 +90,14 @@ namespace SistemaDeFarmaciasAPI.Tests
             Assert.Equal(HttpStatusCode.NoContent, (await client.DeleteAsync($"/api/personas/{userId}/farmacias/P2")).StatusCode);
             Assert.Single((await Json(await client.GetAsync($"/api/personas/{userId}/farmacias"))).EnumerateArray());
 
-            var unknown = await client.GetAsync("/api/personas/nadie/farmacias");
+            var (_, otro) = await _api.CreateUser("LocalAdmin", "222222223");
+            var (_, super) = await _api.CreateUser("SuperAdmin", "222222224");
+            foreach (var refused in new[] { _api.Client(otro).GetAsync($"/api/personas/{userId}/farmacias"), _api.Client(otro).DeleteAsync($"/api/personas/{userId}/farmacias/P1"),
+                _api.Client(otro).PostAsJsonAsync($"/api/personas/{userId}/farmacias", new { cod_farmacia = "P2" }), _api.Client(otro).PostAsJsonAsync("/api/personas/farmacias", new { personId, cod_farmacia = "P2" }) })
+                Assert.Equal(HttpStatusCode.BadRequest, (await refused).StatusCode);
+            Assert.Single((await Json(await _api.Client(super).GetAsync($"/api/personas/{userId}/farmacias"))).EnumerateArray());
+
+            var unknown = await _api.Client(super).GetAsync("/api/personas/nadie/farmacias");
             Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
             Assert.Equal("Usario no encontrado", (await Json(unknown)).GetProperty("message").GetString());
         }
@@ -145,6 +157,24 @@ namespace SistemaDeFarmaciasAPI.Tests
         }
 
         [Fact]
+        public async Task BulkLoadGoesOnAfterARowFailsToSave()
+        {
+            var (_, token) = await _api.CreateUser("LocalAdmin", "444444445");
+            await _api.Seed(ApiFactory.Farmacia("G1"), ApiFactory.Medicamento("M-G1"), ApiFactory.Medicamento("M-G2"), ApiFactory.Medicamento("M-G3"),
+                new EPrecioFarmacia { cod_tfc = "M-G3", cod_farmacia = "G1", precio = 900, stock = 1 });
+            // SQL Server refuses a cod_gtin longer than its 50 characters; SQLite needs this trigger to do the same.
+            await _api.WithContext(c => c.Database.ExecuteSqlRawAsync("CREATE TRIGGER IF NOT EXISTS gtin50 BEFORE INSERT ON EHistorialPrecio WHEN length(NEW.cod_gtin) > 50 BEGIN SELECT RAISE(ABORT, 'cod_gtin'); END"));
+            var response = await _api.Client(token).PostAsync("/api/CargaMasiva/Finalizacion",
+                Upload("G1", $"M-G1,I-1,100,1,{new string('7', 60)},Uno\nM-G2,I-2,200,2,7802,Dos\nM-G3,I-3,300,3,{new string('7', 60)},Tres\n"));
+            var body = await Json(response);
+            Assert.Equal((2, 3), (body.GetProperty("errorMessage").GetInt32(), body.GetProperty("total").GetInt32()));
+
+            var precios = await _api.WithContext(c => c.EPrecioFarmacia.Where(p => p.cod_farmacia == "G1").OrderBy(p => p.cod_tfc).Select(p => new { p.cod_tfc, p.precio }).ToListAsync());
+            Assert.Equal(new[] { ("M-G2", 200m), ("M-G3", 900m) }, precios.Select(p => (p.cod_tfc, p.precio)));
+            Assert.Equal(new[] { "M-G2" }, await _api.WithContext(c => c.EHistorialPrecio.Where(h => h.cod_farmacia == "G1").Select(h => h.cod_tfc).ToListAsync()));
+        }
+
+        [Fact]
         public async Task BulkLoadRefusesOtherFilesPharmaciesAndRoles()
         {
             var (_, token) = await _api.CreateUser("LocalAdmin", "555555555");
@@ -186,25 +216,31 @@ namespace SistemaDeFarmaciasAPI.Tests
             Assert.Equal(2, (await Json(await _api.Client(super).GetAsync($"/api/cargas-masivas?fecha_creacion={DateTime.Now:yyyy-MM-dd}"))).GetArrayLength());
             Assert.Empty((await Json(await _api.Client(super).GetAsync("/api/cargas-masivas?fecha_creacion=2020-01-01"))).EnumerateArray());
             Assert.Equal("Luis", Assert.Single((await Json(await _api.Client(super).GetAsync("/api/cargas-masivas?estado_carga=OK"))).EnumerateArray()).GetProperty("name").GetString());
-            Assert.Equal("Luis", Assert.Single((await Json(await _api.Client(local).GetAsync("/api/cargas-masivas"))).EnumerateArray()).GetProperty("name").GetString());
+            var own = Assert.Single((await Json(await _api.Client(local).GetAsync("/api/cargas-masivas"))).EnumerateArray());
+            Assert.Equal("Luis", own.GetProperty("name").GetString());
+            Assert.Equal("Luis", (await Json(await _api.Client(local).GetAsync($"/api/cargas-masivas/{own.GetProperty("id").GetInt32()}"))).GetProperty("nombre").GetString());
             Assert.Equal(HttpStatusCode.BadRequest, (await _api.Client(other).GetAsync("/api/cargas-masivas")).StatusCode);
 
             Assert.Equal("Sofia", (await Json(await _api.Client(super).GetAsync($"/api/cargas-masivas/{id}"))).GetProperty("nombre").GetString());
             Assert.Equal("NO-EXISTE", Assert.Single((await Json(await _api.Client(super).GetAsync($"/api/cargas-masivas/{id}/errores"))).EnumerateArray()).GetProperty("codigo_tfc").GetString());
-            var errores = (await _api.Client().GetStringAsync($"/api/cargas-masivas/{id}/errores/download")).Trim().Split("\r\n");
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _api.Client().GetAsync($"/api/cargas-masivas/{id}/download")).StatusCode);
+            foreach (var url in new[] { "", "/errores", "/errores/download", "/download" })
+                Assert.Equal(HttpStatusCode.BadRequest, (await _api.Client(local).GetAsync($"/api/cargas-masivas/{id}{url}")).StatusCode);
+            var errores = (await _api.Client(super).GetStringAsync($"/api/cargas-masivas/{id}/errores/download")).Trim().Split("\r\n");
             Assert.Equal("Id,codigo_tfc,codigo_interno,nuevo_precio,stock_actual,codigo_barra,descripcion_interna,desc_error", errores[0]);
             Assert.EndsWith(",NO-EXISTE,I-2,5,1,7802,Dos,Medicamento no encontrado", Assert.Single(errores.Skip(1)));
-            var items = (await _api.Client().GetStringAsync($"/api/cargas-masivas/{id}/download")).Trim().Split("\r\n");
+            var items = (await _api.Client(super).GetStringAsync($"/api/cargas-masivas/{id}/download")).Trim().Split("\r\n");
             Assert.Equal(new[] { "codigo_tfc,codigo_interno,nuevo_precio,stock_actual,codigo_barra,descripcion_interna", "M-C1,I-1,100,1,7801,Uno", "NO-EXISTE,I-2,5,1,7802,Dos" }, items);
         }
 
         [Fact]
         public async Task DummyPricesAreMadeForKnownMedicines()
         {
-            await _api.Seed(ApiFactory.Farmacia("D1"), ApiFactory.Medicamento("M-D1"));
+            await _api.Seed(ApiFactory.Farmacia("D1"), ApiFactory.Medicamento("M-D0"), ApiFactory.Medicamento("M-D1"),
+                new EPrecioFarmacia { cod_tfc = "M-D0", cod_farmacia = "D1", precio = 900, stock = 1 });
             await _api.Client().PostAsJsonAsync("/api/importaciones/precios-dummy",
-                new { farmaciaId = "D1", buscarUnionPcMcDTOs = new[] { new { ConceptID_PC = "M-D1" }, new { ConceptID_PC = "NO-EXISTE" } } });
-            var precio = Assert.Single(await _api.WithContext(c => c.EPrecioFarmacia.Where(p => p.cod_farmacia == "D1").ToListAsync()));
+                new { farmaciaId = "D1", buscarUnionPcMcDTOs = new[] { new { ConceptID_PC = "M-D0" }, new { ConceptID_PC = "M-D1" }, new { ConceptID_PC = "NO-EXISTE" } } });
+            var precio = Assert.Single(await _api.WithContext(c => c.EPrecioFarmacia.Where(p => p.cod_farmacia == "D1" && p.cod_tfc != "M-D0").ToListAsync()));
             Assert.Equal(("M-D1", 1, 1000), (precio.cod_tfc, precio.stock_min, precio.stock_max));
             Assert.InRange(precio.stock, 1, 1000);
         }

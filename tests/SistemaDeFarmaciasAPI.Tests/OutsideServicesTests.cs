@@ -7,8 +7,10 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Web;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using SistemaDeFarmaciasAPI.Entities;
 using Xunit;
@@ -37,6 +39,11 @@ namespace SistemaDeFarmaciasAPI.Tests
             Assert.Equal(new[] { "1001", "1002", "1003" }, Ids(await Get("/api/farmacias/cercanas?" + centro)));
             Assert.Equal(new[] { "1001", "1003" }, Ids(await Get("/api/farmacias/turno?" + centro)));
             Assert.Equal(new[] { "1002" }, Ids(await Get("/api/farmacias/municipales?" + centro)));
+            Assert.Equal(new[] { "1001" }, Ids(await Get("/api/farmacias/cercanas?lat=-33.4449&lon=-70.6500&radius=0.5")));
+
+            using var down = _api.WithWebHostBuilder(b => b.ConfigureAppConfiguration((_, c) => c.AddInMemoryCollection(new Dictionary<string, string> { ["URL_FARMACIAS"] = StandInServices.Program.Url + "/no-existe" })));
+            var failed = await down.CreateClient().GetAsync("/api/farmacias");
+            Assert.Equal((HttpStatusCode.BadRequest, "The remote server returned an error: (404) Not Found."), (failed.StatusCode, await failed.Content.ReadAsStringAsync()));
         }
 
         [Fact]
@@ -62,7 +69,8 @@ namespace SistemaDeFarmaciasAPI.Tests
             var query = HttpUtility.ParseQueryString(redirect.Headers.Location.Query);
             Assert.Equal(("sistema-de-farmacias", "http://localhost:4200/clave-unica", "openid run name", "abc"),
                 (query["client_id"], query["redirect_uri"], query["scope"], query["state"]));
-            Assert.Equal("{ status: 200 }", await _api.Client().GetStringAsync("/api/clave-unica/logout"));
+            var logout = await _api.Client().GetAsync("/api/clave-unica/logout");
+            Assert.Equal((HttpStatusCode.Redirect, StandInServices.Program.Url + "/api/v1/accounts/app/logout"), (logout.StatusCode, logout.Headers.Location.ToString()));
         }
 
         private static async Task<string> SignIn(string run)
