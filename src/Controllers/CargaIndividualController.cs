@@ -65,16 +65,6 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 if (resp.success)
                 {
                     _context.EHistorialPrecio.Add(historial_precio);
-                    var sh = new SalidaHistorialPrecio
-                    {
-                        cod_tfc = historial_precio.cod_tfc,
-                        cod_farmacia = historial_precio.cod_farmacia,
-                        precio = historial_precio.precio,
-                        stock = historial_precio.stock,
-                        stock_min = historial_precio.stock_min,
-                        stock_max = historial_precio.stock_max,
-                        fecha_actualizacion = historial_precio.fecha_actualizacion
-                    };
                 }
                 await _context.SaveChangesAsync();
                 return Ok(resp.msg);
@@ -87,7 +77,6 @@ namespace SistemaDeFarmaciasAPI.Controllers
         private string getUser()
         {
             ClaimsIdentity identity = HttpContext.User.Identity as ClaimsIdentity;
-            IEnumerable<Claim> claims = identity.Claims;
             string uid = identity.FindFirst("uid").Value;
             return uid;
         }

@@ -116,8 +116,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                         descripcion_interna_farmacia = item.DescripcionInterna,
                                         fecha_actualizacion = now
                                     };
-                                    var pf = _context.EPrecioFarmacia.AddAsync(precio_farmacia);
-                                    await pf;
+                                    await _context.EPrecioFarmacia.AddAsync(precio_farmacia);
                                     try
                                     {
                                         var hp = new EHistorialPrecio
@@ -131,7 +130,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                             fecha_actualizacion = now
                                         };
                                         _context.EHistorialPrecio.Add(hp);
-                                        int add = await _context.SaveChangesAsync();
+                                        await _context.SaveChangesAsync();
                                         ECargaItems ci = new ECargaItems
                                         {
                                             codigo_tfc = item.CodigoTFC,
@@ -214,7 +213,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
                                         fecha_actualizacion = now
                                     };
                                     _context.EHistorialPrecio.Add(hp);
-                                    int add = await _context.SaveChangesAsync();
+                                    await _context.SaveChangesAsync();
                                     ECargaItems ci = new ECargaItems
                                     {
                                         codigo_tfc = item.CodigoTFC,

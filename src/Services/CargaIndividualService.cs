@@ -46,7 +46,7 @@ namespace SistemaDeFarmaciasAPI.Services
                             ? precioFarmacia.precio
                             : Convert.ToInt32(cargaIndividualMedicamento.precio);
             var stock = cargaIndividualMedicamento.stock == ""
-                            ? Convert.ToInt32(precioFarmacia.stock)
+                            ? precioFarmacia.stock
                             : Convert.ToInt32(cargaIndividualMedicamento.stock);
 
             // Timestamps are stamped only for values that actually changed. A stock change also

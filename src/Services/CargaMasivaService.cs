@@ -44,7 +44,6 @@ namespace SistemaDeFarmaciasAPI.Services
                     //process the lines
                     while (csv.Read())
                     {
-                        var nuevoPrecio = csv.GetField(1);
                         // Columns are read by position: 0 TFC code, 1 internal code, 2 new price,
                         // 3 stock, 4 barcode, 5 internal description. All values stay text, and
                         // nothing is validated here. A short row makes GetField throw.

@@ -98,7 +98,7 @@ namespace SistemaDeFarmaciasAPI.Services
 
                 _logger.LogInformation(json);
 
-                return JsonConvert.DeserializeObject<UserClaveUnica>(json); ;
+                return JsonConvert.DeserializeObject<UserClaveUnica>(json);
             }
             catch (Exception e)
             {
