@@ -15,6 +15,7 @@ using SistemaDeFarmaciasAPI.DTOs.ImportacionDTOs;
 using SistemaDeFarmaciasAPI.DTOs;
 using SistemaDeFarmaciasAPI.Entities;
 using SistemaDeFarmaciasAPI.Services;
+using SistemaDeFarmaciasAPI.Util;
 
 namespace SistemaDeFarmaciasAPI.Controllers
 {
@@ -50,7 +51,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
         public async Task<IActionResult> UploadXLSXFile([FromForm] ImportacionMasivaDTO importacionMasivaDTO, CancellationToken ct)
         {
             var role = AuthenticationServices.GetRole(HttpContext.User.Identity as System.Security.Claims.ClaimsIdentity);
-            if (role == "SuperAdmin" || role == "LocalAdmin")
+            if (role == Constants.ROLE_SUPER_ADMIN || role == Constants.ROLE_LOCAL_ADMIN)
             {
                 List<ImportacionFinalizacionDTO> importacionFinalizacionDTOs = new();
                 List<ECargaItems> eCargaItems = new();

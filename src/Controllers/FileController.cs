@@ -9,6 +9,7 @@ using SistemaDeFarmaciasAPI.Contexts;
 using SistemaDeFarmaciasAPI.DTOs;
 using SistemaDeFarmaciasAPI.Entities;
 using SistemaDeFarmaciasAPI.Services;
+using SistemaDeFarmaciasAPI.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +44,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
         {
             string rol = AuthenticationServices.GetRole(HttpContext.User.Identity as ClaimsIdentity);
             var uid = AuthenticationServices.GetUID(HttpContext.User.Identity as ClaimsIdentity);
-            if (rol == "SuperAdmin")
+            if (rol == Constants.ROLE_SUPER_ADMIN)
             {
                 // Sin estado de carga: no se filtra por estado
                 if (estado_carga == null || estado_carga == string.Empty)
@@ -123,7 +124,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 }
                 return Ok(newListEstado);
             }
-            else if (rol == "LocalAdmin")
+            else if (rol == Constants.ROLE_LOCAL_ADMIN)
             {
                 // Sin estado de carga: no se filtra por estado
                 if (estado_carga == null || estado_carga == string.Empty)
@@ -311,7 +312,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
         {
             string rol = AuthenticationServices.GetRole(HttpContext.User.Identity as ClaimsIdentity);
             var uid = AuthenticationServices.GetUID(HttpContext.User.Identity as ClaimsIdentity);
-            return rol == "SuperAdmin" || (rol == "LocalAdmin" && (from c in _context.Ecarga join p in _context.Person on c.personId equals p.Id where c.Id == id select p.userId).FirstOrDefault() == uid);
+            return rol == Constants.ROLE_SUPER_ADMIN || (rol == Constants.ROLE_LOCAL_ADMIN && (from c in _context.Ecarga join p in _context.Person on c.personId equals p.Id where c.Id == id select p.userId).FirstOrDefault() == uid);
         }
     }
 }
