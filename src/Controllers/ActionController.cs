@@ -37,7 +37,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
         {
             try
             {
-                System.Collections.Generic.List<EAction> actions = _context.EAction.ToList();
+                List<EAction> actions = _context.EAction.ToList();
 
                 return actions;
             }
@@ -72,7 +72,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
         {
             try
             {
-                _context.Attach(action).State = Microsoft.EntityFrameworkCore.EntityState.Added;
+                _context.Attach(action).State = EntityState.Added;
                 _context.SaveChanges();
 
                 return action;
@@ -95,7 +95,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
                 {
                     Id = id
                 };
-                _context.Attach(temp).State = Microsoft.EntityFrameworkCore.EntityState.Deleted;
+                _context.Attach(temp).State = EntityState.Deleted;
                 _context.SaveChanges();
 
                 return temp;

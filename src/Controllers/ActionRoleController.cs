@@ -36,7 +36,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
         {
             try
             {
-                System.Collections.Generic.List<EActionRole> r = _context.EActionRole.ToList();
+                List<EActionRole> r = _context.EActionRole.ToList();
 
                 return r;
             }
@@ -53,7 +53,7 @@ namespace SistemaDeFarmaciasAPI.Controllers
         {
             try
             {
-                System.Collections.Generic.List<EActionRole> r = _context.EActionRole.Where(c => c.IdRole == id).ToList();
+                List<EActionRole> r = _context.EActionRole.Where(c => c.IdRole == id).ToList();
 
                 return r;
             }

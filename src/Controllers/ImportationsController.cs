@@ -98,13 +98,12 @@ namespace SistemaDeFarmaciasAPI.Controllers
         {
             try
             {
-                var comunas = FarmaciaService.GetFarmacias(_configuration.GetValue<string>("URL_FARMACIAS"));
-                var farmacias = JsonConvert.DeserializeObject<List<Farmacia>>(comunas);
+                var response = FarmaciaService.GetFarmacias(_configuration.GetValue<string>("URL_FARMACIAS"));
+                var farmacias = JsonConvert.DeserializeObject<List<Farmacia>>(response);
 
                 foreach (var farmacia in farmacias)
                 {
-                    if (!farmacia.local_lat.Equals("") && !farmacia.local_lng.Equals("")
-                        && !farmacia.local_lat.Equals("") && !farmacia.local_lng.Equals(""))
+                    if (!farmacia.local_lat.Equals("") && !farmacia.local_lng.Equals(""))
 
                         try
                         {

@@ -31,7 +31,7 @@ namespace SistemaDeFarmaciasAPI.Services
         /// </summary>
         public static List<PrecioFarmaciaDTO> ReadCSVFile(Stream stream)
         {
-            var PrecioFarmacia = new List<PrecioFarmaciaDTO>();
+            var preciosFarmacia = new List<PrecioFarmaciaDTO>();
             try
             {
                 // Disposing the StreamReader also disposes the stream passed in, so callers cannot
@@ -47,7 +47,7 @@ namespace SistemaDeFarmaciasAPI.Services
                         // Columns are read by position: 0 TFC code, 1 internal code, 2 new price,
                         // 3 stock, 4 barcode, 5 internal description. All values stay text, and
                         // nothing is validated here. A short row makes GetField throw.
-                        var CargaItemPrecioFarmacia = new PrecioFarmaciaDTO
+                        var cargaItemPrecioFarmacia = new PrecioFarmaciaDTO
                         {
                             CodigoTFC= csv.GetField(0),
                             CodigoInterno = csv.GetField(1),
@@ -58,12 +58,12 @@ namespace SistemaDeFarmaciasAPI.Services
 
                             
                         };
-                        PrecioFarmacia.Add(CargaItemPrecioFarmacia);   
+                        preciosFarmacia.Add(cargaItemPrecioFarmacia);   
                     };
 
                     // A file with only a header gives an empty list. Any read error aborts the
                     // whole file, and no partial list is returned.
-                    return PrecioFarmacia;
+                    return preciosFarmacia;
                 }
 
             }
@@ -94,7 +94,7 @@ namespace SistemaDeFarmaciasAPI.Services
                 observaciones = wrongItems.ToString() + " registros presentan observaciones.";
             }
 
-            var ECarga = new ECarga
+            var eCarga = new ECarga
             {
                 personId = person.Id,
                 estado_carga = estadoCarga,
@@ -107,7 +107,7 @@ namespace SistemaDeFarmaciasAPI.Services
                 total_registros_erroneos = wrongItems
             };
 
-            return ECarga;
+            return eCarga;
         }
         /// <summary>
         /// función para guardar los registros fallidos en la tabla que alimenta
