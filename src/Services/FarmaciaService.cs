@@ -7,23 +7,14 @@ namespace SistemaDeFarmaciasAPI.Services
     {
         internal static string GetFarmacias(string url)
         {
-            try
+            // A failed download throws, so that callers report the failure and don't read its message as the feed.
+            String result;
+            using (var client = new WebClient())
             {
-                String result;
-                using (var client = new WebClient())
-                {
-                    result = client.DownloadString(url);
-                }
-
-                return result;
-            }
-            catch (WebException)
-            {
-                // Rethrown, so that callers report the failure and don't read its message as the feed.
-                throw;
+                result = client.DownloadString(url);
             }
 
-
+            return result;
         }
 
     }
